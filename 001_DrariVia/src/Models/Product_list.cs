@@ -46,5 +46,26 @@ namespace DrariVia.Models
         /// توضیحات کالا
         /// </summary>
         public string Comment { set; get; }
+
+        /// <summary>
+        /// آیا کالا تخفیف دارد
+        /// </summary>
+        public bool Has_discount => Sales_discount_percent != 0;
+        /// <summary>
+        /// آیا کالا موجودی ندارد
+        /// </summary>
+        public bool Not_has_inventory => !Has_inventory;
+        /// <summary>
+        /// درصد تخفیف برای نمایش، مثلا 15%
+        /// </summary>
+        public string Sales_discount_percent_format => Sales_discount_percent == 0 ? "" : Sales_discount_percent + "%";
+        /// <summary>
+        /// قیمت اول قالب بندی شده
+        /// </summary>
+        public string Sales_price1_format => Function.StringFormat.SeparatorOfFigures(Sales_price1.ToString());
+        /// <summary>
+        /// قیمت دوم قالب بندی شده
+        /// </summary>
+        public string Sales_price2_format => Function.StringFormat.SeparatorOfFigures(Sales_price2.ToString());
     }
 }

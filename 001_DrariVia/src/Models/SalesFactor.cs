@@ -67,5 +67,14 @@ namespace DrariVia.Models
         /// جمع مبالغ تخفیف
         /// </summary>
         public double Sum_price_discount { set; get; }
+
+        /// <summary>
+        /// مبلغ فاکتور قالب بندی شده
+        /// </summary>
+        public string Sum_price_format => Function.StringFormat.SeparatorOfFigures(Sum_price.ToString());
+        /// <summary>
+        /// جمع مبالغ تخفیف قالب بندی شده
+        /// </summary>
+        public string Sum_price_discount_format => Function.StringFormat.SeparatorOfFigures(Sum_price_discount.ToString());
     }
 }

@@ -70,5 +70,20 @@ namespace DrariVia.Models
         /// جمع فاکتورهای کنسل شده
         /// </summary>
         public double Sum_sales_factor_order_cancellation { set; get; }
+
+        /// <summary>
+        /// جمع مبالغ فاکتورهای سفارش قالب بندی شده
+        /// </summary>
+        public string Sum_sales_factor_order_format => Function.StringFormat.SeparatorOfFigures(Sum_sales_factor_order.ToString());
+
+        /// <summary>
+        /// جمع فاکتورهای در حال ارسال قالب بندی شده
+        /// </summary>
+        public string Sum_sales_factor_order_delivery_format => Function.StringFormat.SeparatorOfFigures(Sum_sales_factor_order_delivery.ToString());
+
+        /// <summary>
+        /// جمع فاکتورهای کنسل شده قالب بندی شده
+        /// </summary>
+        public string Sum_sales_factor_order_cancellation_format => Function.StringFormat.SeparatorOfFigures(Sum_sales_factor_order_cancellation.ToString());
     }
 }

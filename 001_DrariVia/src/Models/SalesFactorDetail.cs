@@ -34,5 +34,25 @@ namespace DrariVia.Models
         /// </summary>
         public List<SalesFactorDetailChildOutput> List_sales_factor_detail_child { set; get; }
 
+        /// <summary>
+        /// آیا سطر اشانتیون نیست، دکمه های ویرایش و حذف فقط برای این سطرها است
+        /// </summary>
+        public bool Not_is_complimentary => !Is_complimentary;
+
+        /// <summary>
+        /// آیا سطر زیرمجموعه دارد
+        /// </summary>
+        public bool Is_child => List_sales_factor_detail_child != null && List_sales_factor_detail_child.Count != 0;
+
+        /// <summary>
+        /// ارتفاع لیست زیرمجموعه ها: تعداد سطرها ضرب در ارتفاع سطر CustomCell_child
+        /// </summary>
+        public double Height_childs => List_sales_factor_detail_child == null ? 0 : List_sales_factor_detail_child.Count * Pages.CustomCell_child.Height_row;
+
+        public string Sales_price1_format => Function.StringFormat.SeparatorOfFigures(Sales_price1.ToString());
+
+        public string Sales_price2_format => Function.StringFormat.SeparatorOfFigures(Sales_price2.ToString());
+
+        public string Sum_price_format => Function.StringFormat.SeparatorOfFigures(Sum_price.ToString());
     }
 }

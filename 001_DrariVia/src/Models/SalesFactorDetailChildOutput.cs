@@ -19,5 +19,10 @@ namespace DrariVia.Models
         /// میزان کالا
         /// </summary>
         public double Sales_amount_child { set; get; }
+
+        /// <summary>
+        /// نام محصول زیر مجموعه همراه با نام سبد
+        /// </summary>
+        public string Name_child_complete => string.IsNullOrEmpty(Name_product_basket_child) ? Name_product_child : Name_product_child + " " + Name_product_basket_child;
     }
 }

@@ -175,7 +175,7 @@ namespace DrariVia.Pages
                     await Navigation.PushAsync(new MainPage(), true);
 
                     //حذف صفحات قبلی
-                    foreach (var page_remove in Navigation.NavigationStack.ToList())
+                    foreach (var page_remove in Navigation.NavigationStack.Take(Navigation.NavigationStack.Count - 1).ToList())
                     {
                         Navigation.RemovePage(page_remove);
                     }

@@ -113,12 +113,11 @@ namespace DrariVia.Pages
                 // for later reads of that file.
                 Function.File.WriteToFile(Enum.VariableFile.Pk_customer, "0");
                 ClearInformation();
-                // The fresh MainPage is pushed before the loop runs, so it is part of the snapshot
-                // taken by ToList. Because of that, it is removed along with the older pages.
+                // The fresh MainPage is pushed before the loop runs; every page below it is removed.
                 await Navigation.PushAsync(new MainPage(), true);
                 // ToList takes a copy of the stack first. Removing pages while enumerating
                 // NavigationStack directly would change the collection during the loop.
-                foreach (Page page_remove in Navigation.NavigationStack.ToList())
+                foreach (Page page_remove in Navigation.NavigationStack.Take(Navigation.NavigationStack.Count - 1).ToList())
                 {
                     Navigation.RemovePage(page_remove);
                 }

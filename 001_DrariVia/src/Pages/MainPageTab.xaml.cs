@@ -26,13 +26,13 @@ namespace DrariVia.Pages
     public partial class MainPageTab : ContentPage
     {
         /// <summary>
-        /// Holds the basket badge text. The property has no getter, so the XAML binding to
-        /// count_order receives only the change notification from the setter.
+        /// Holds the basket badge text that the XAML binding to count_order reads.
         /// </summary>
         private string _count_order = "";
 
         public string count_order
         {
+            get => _count_order;
             set
             {
                 _count_order = value;
@@ -262,6 +262,8 @@ namespace DrariVia.Pages
         /// </summary>
         async private void FillAsync()
         {
+            // A retry after a failed load starts the three tab views over.
+            Switcher.Children.Clear();
             LazyView<Grid> list_order = new LazyView<Grid>() { Content = CreateListOrder() };
             Switcher.Children.Add(list_order);
 
@@ -418,7 +420,7 @@ namespace DrariVia.Pages
         {
             CarouselView carouselView_slide = new CarouselView()
             {
-                ItemsLayout = LinearItemsLayout.Horizontal,
+                ItemsLayout = (LinearItemsLayout)LinearItemsLayout.Horizontal,
                 HeightRequest = list_page_Home_Object_slide[0].Heghit,
 
                 ItemTemplate = new DataTemplate(() =>
@@ -606,12 +608,10 @@ namespace DrariVia.Pages
                         grid_inside.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(height_name_product, GridUnitType.Absolute) });
 
                         Image image_pic = new Image() { HeightRequest = height_pic - 5, Margin = 2.5, Style = ((Style)Xamarin.Forms.Application.Current.Resources["style_image"]) };
-                        // Binds lower-case names, while Page_home_object_detail is filled through
-                        // upper-case properties.
-                        image_pic.SetBinding(ImageButton.SourceProperty, "address_pic");
+                        image_pic.SetBinding(Image.SourceProperty, "Address_pic");
 
                         Label lbl_product_name = new Label() { Style = ((Style)Xamarin.Forms.Application.Current.Resources["style_lbl_name_by_background"]), FontSize = 12 };
-                        lbl_product_name.SetBinding(Label.TextProperty, "name_item_desing");
+                        lbl_product_name.SetBinding(Label.TextProperty, "Name_item_desing");
 
                         grid_inside.Children.Add(image_pic, 0, 0);
                         grid_inside.Children.Add(lbl_product_name, 0, 1);
@@ -655,7 +655,7 @@ namespace DrariVia.Pages
                 grid_inside.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(30, GridUnitType.Absolute) });
 
                 Image image_pic = new Image() { HeightRequest = 145, Margin = 2.5, Style = (Style)Xamarin.Forms.Application.Current.Resources["style_image"] };
-                image_pic.SetBinding(ImageButton.SourceProperty, "Address_pic");
+                image_pic.SetBinding(Image.SourceProperty, "Address_pic");
 
                 //گزینه تشویقی
                 Image image_eshantion = new Image() { Style = (Style)Xamarin.Forms.Application.Current.Resources["style_image_eshantion"] };
@@ -857,6 +857,7 @@ namespace DrariVia.Pages
                         row_sales_factor_detail.Has_basket = obj.Value<Boolean>("has_basket");
                         row_sales_factor_detail.Has_production = obj.Value<Boolean>("has_production");
                         row_sales_factor_detail.Is_complimentary = obj.Value<Boolean>("is_complimentary");
+                        row_sales_factor_detail.Pk_parent_complimentary = obj.Value<int>("pk_parent_complimentary");
                         row_sales_factor_detail.Name_product = obj.Value<string>("name_product");
                         row_sales_factor_detail.Sales_amount = obj.Value<double>("sales_amount");
                         row_sales_factor_detail.Sales_price1 = obj.Value<double>("sales_price1");

@@ -16,7 +16,6 @@ using System.Text;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using XF.Material.Forms.UI.Dialogs;
-using XF.Material.Forms.UI.Dialogs.Configurations;
 
 namespace DrariVia.Pages.Customer
 {

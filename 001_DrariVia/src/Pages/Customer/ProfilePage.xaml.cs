@@ -407,7 +407,7 @@ namespace DrariVia.Pages.Customer
                         {
                             // The shared display name is refreshed only after the server accepts
                             // the update.
-                            StaticVariable.nameFamily_custommer = txt_name.Text + " " + txt_family.Text;
+                            StaticVariable.Information.NameFamily_customer = txt_name.Text + " " + txt_family.Text;
                             await Navigation.PopAsync();
                         }
                         else

@@ -135,7 +135,7 @@ namespace DrariVia.Pages.Customer
 
                                     // ToList copies the stack first, so pages can be removed while
                                     // looping over it.
-                                    foreach (Page page_remove in Navigation.NavigationStack.ToList())
+                                    foreach (Page page_remove in Navigation.NavigationStack.Take(Navigation.NavigationStack.Count - 1).ToList())
                                     {
                                         Navigation.RemovePage(page_remove);
                                     }

@@ -14,7 +14,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using XF.Material.Forms.UI;
 using XF.Material.Forms.UI.Dialogs;
-using XF.Material.Forms.UI.Internals;
 using XamEffects;
 
 namespace DrariVia.Pages.Order
@@ -98,7 +97,7 @@ public partial class CompleteSalesFactorPage : ContentPage
             if (string.IsNullOrEmpty(_date_order))
             {
                 // نمایش پیغام هشدار
-                await Navigation.PushModalAsync(new PageAlert("ابتدا تاریخ تحویل را انتخاب کنید", TypeAlert.Warning));
+                await PopupNavigation.Instance.PushAsync(new PageAlert("ابتدا تاریخ تحویل را انتخاب کنید", TypeAlert.Warning));
                 return;
             }
             // Single throws if no day or more than one day carries this date, so dates in the
@@ -469,11 +468,10 @@ public partial class CompleteSalesFactorPage : ContentPage
         // خالی کردن سبد خرید
          StaticVariable.Information.Count_sales_factor = 0;
          StaticVariable.Information.Sum_sales_factor = 0;
-        // MainPage is pushed first, then every page in the stack is removed, including this one
-        // and the new MainPage; ToList takes a snapshot so removing pages does not change the
-        // collection being looped over.
+        // MainPage is pushed first, then every page below it is removed, this one included;
+        // ToList takes a snapshot so removing pages does not change the collection being looped over.
         await Navigation.PushAsync(new MainPage(), true);
-        foreach (var page_remove in Navigation.NavigationStack.ToList())
+        foreach (var page_remove in Navigation.NavigationStack.Take(Navigation.NavigationStack.Count - 1).ToList())
         {
             Navigation.RemovePage(page_remove);
         }

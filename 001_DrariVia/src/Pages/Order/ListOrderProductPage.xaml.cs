@@ -157,6 +157,7 @@ namespace DrariVia.Pages.Order
                             row_sales_factor_detail.Has_basket = obj.Value<bool>("has_basket");
                             row_sales_factor_detail.Has_production = obj.Value<bool>("has_production");
                             row_sales_factor_detail.Is_complimentary = obj.Value<bool>("is_complimentary");
+                            row_sales_factor_detail.Pk_parent_complimentary = obj.Value<int>("pk_parent_complimentary");
                             row_sales_factor_detail.Name_product = obj.Value<string>("name_product");
                             row_sales_factor_detail.Sales_amount = obj.Value<double>("sales_amount");
                             row_sales_factor_detail.Sales_price1 = obj.Value<double>("sales_price1");

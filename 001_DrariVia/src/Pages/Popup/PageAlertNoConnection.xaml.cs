@@ -1,6 +1,5 @@
 using Rg.Plugins.Popup.Contracts;
 using Rg.Plugins.Popup.Enums;
-using Rg.Plugins.Popup.Models;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
 using System;
@@ -19,6 +18,8 @@ namespace DrariVia.Pages.Popup
         public PageAlertNoConnection()
         {
             InitializeComponent();
+            // Message_try_catchAsync shows this instance, with the retry handler the page hangs on it.
+            Function.Popup.Set_pageAlertNoConnection(this);
             // Overrides the XAML Transparent background with a 60%-alpha grey dimming layer.
             BackgroundColor = Color.FromHex("#ABADAE").MultiplyAlpha(0.6);
         }

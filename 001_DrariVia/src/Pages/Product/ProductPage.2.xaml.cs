@@ -8,8 +8,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using DrariVia.Enum;
 using DrariVia.Function;
-using DrariVia.Function.Connecting;
-using DrariVia.Function.UserInterface;
 using DrariVia.Models;
 using DrariVia.Pages.Popup;
 using Rg.Plugins.Popup.Services;

@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 
 namespace DrariVia.Pages.Product
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ProductPage : TabbedPage
     {
         public DataTemplate LoadDataTemplate()

@@ -1,5 +1,3 @@
-using DrariVia.Source.Common;
-using DrariVia.Source.ViewModel.L_Prducts;
 using System;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -7,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace DrariVia.Pages.Product
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ProductPage : TabbedPage
     {
     }
@@ -75,35 +72,6 @@ namespace DrariVia.Pages.Product
 
             return grid;
         });
-
-        void imgBtn_minus_count_basket_Clicked(System.Object sender, System.EventArgs e)
-        {
-            ImageButton imgbtn = (ImageButton)sender;
-
-            // CommandParameter carries the bound Pk_product_basket. int.Parse throws if it is null
-            // or not an integer string.
-            SubmitChangeCountBasket(int.Parse(imgbtn.CommandParameter.ToString()), -1);
-        }
-
-        void infoBasket(int pk_product_basket)
-        {
-            Basket_BasketData basketData = new Basket_BasketData();
-            basketData.Pk_product_basket = pk_product_basket;
-            // The popup request carries the row's key together with Settings.pk_konkor as Updid.
-            basketData.Updid = Settings.pk_konkor;
-
-
-
-            PopupsCommon.dialogPopup.ShowBasketInfoPopup(basketData);
-        }
-
-        void imgBtn_add_count_basket(System.Object sender, System.EventArgs e)
-        {
-            ImageButton imgbtn = (ImageButton)sender;
-
-            // Same parsing as the minus handler, with a delta of +1.
-            SubmitChangeCountBasket(int.Parse(imgbtn.CommandParameter.ToString()), +1);
-        }
     }
 
 }

@@ -9,6 +9,8 @@ namespace DrariVia.Pages.Product
     {
         private sealed partial class az
         {
+            internal object[] parentValues;
+
             /// <summary>
             /// Builds a fresh cell per call, so every row gets its own views; the binding context
             /// is left to the list, which supplies an item with Titr_description and
