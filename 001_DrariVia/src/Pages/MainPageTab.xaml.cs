@@ -760,6 +760,7 @@ namespace DrariVia.Pages
                 _listView_group.ItemsSource = StaticVariable.list_group_product.Where(p => p.Pk_parent == _pk_parent).ToList();
                 if (_pk_parent == 0)
                 {
+                    _is_show_search = false;
                     btn_search.IconImageSource = "search_icon.png";
                     Title = "لیست گروه های اصلی";
                 }
@@ -951,8 +952,8 @@ namespace DrariVia.Pages
                     if (response.StatusCode == HttpStatusCode.OK)
                     {
                         // Complimentary lines attached to the deleted line are removed locally
-                        // along with it. Count_sales_factor is still lowered by only one, and the
-                        // sum only by the parent's price.
+                        // along with it, and Count_sales_factor is lowered by them too. The sum
+                        // drops only by the parent's price.
                         SalesFactorDetail row_delete = _list_sales_factor_detail.SingleOrDefault(p => p.Pkey == _pk_delete);
                         //حذف سطرهای جایزه سفارش
                         List<SalesFactorDetail> list_delete_complimentary = _list_sales_factor_detail.Where(p => p.Pk_parent_complimentary == _pk_delete).ToList();
@@ -963,7 +964,7 @@ namespace DrariVia.Pages
                         }
 
                         _listView_order.ItemsSource = _list_sales_factor_detail.ToList(); 
-                        StaticVariable.Information.Count_sales_factor--;
+                        StaticVariable.Information.Count_sales_factor -= 1 + list_delete_complimentary.Count;
                         StaticVariable.Information.Sum_sales_factor -= row_delete.Sum_price;
                         count_order=StaticVariable.Information.Count_sales_factor.ToString();
                         _lbl_sum_order.Text = StringFormat.SeparatorOfFigures(StaticVariable.Information.Sum_sales_factor.ToString());

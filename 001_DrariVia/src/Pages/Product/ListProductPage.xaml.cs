@@ -49,6 +49,15 @@ namespace DrariVia.Pages.Product
             lbl_sum_order_product.Text = StringFormat.SeparatorOfFigures(StaticVariable.Information.Sum_sales_factor.ToString());
         }
 
+        private void PageAlertNoConnection_Disappearing(object sender, EventArgs e)
+        {
+            if (_type_connect == TypeConnect.Received)
+            {
+                FillAsync();
+            }
+            _type_connect = TypeConnect.None;
+        }
+
         private void Txt_name_search_Completed(object sender, EventArgs e)
         {
             if (string.IsNullOrEmpty(txt_name_search.Text))
@@ -150,6 +159,8 @@ namespace DrariVia.Pages.Product
                     // The dialog is also disposed when the using block ends. This dismiss only
                     // makes sure it closes before the error popup appears.
                     await loadingDialog.DismissAsync();
+                    Pages.Popup.PageAlertNoConnection pageAlertNoConnection = new Pages.Popup.PageAlertNoConnection();
+                    pageAlertNoConnection.Disappearing += PageAlertNoConnection_Disappearing;
                     if (await Popup.Message_try_catchAsync(ex))
                     {
                         _type_connect = TypeConnect.Received;
