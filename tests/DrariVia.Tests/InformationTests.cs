@@ -1,3 +1,4 @@
+using Android;
 using DrariVia.Function;
 using DrariVia.Pages;
 using DrariVia.Pages.Popup;
@@ -69,6 +70,22 @@ namespace DrariVia.Tests
             Assert.Equal(new[] { 101, 102, 103, 104, 105 }, OrderTests.Rows<Models.Product_list>(list, 5).Select(p => p.Pkey));
             Idle();
             Assert.Empty(Popups);
+        }
+
+        [Fact]
+        public void Lost_connection_at_start_retry_lays_the_home_tab_out_once_the_server_is_back()
+        {
+            Home();
+            AndroidHost.Stop();
+            StopApi();
+            AndroidHost.Start("DrariVia.Droid");
+            var alert = Popup<PageAlertNoConnection>();
+            StartApi();
+            Click(Find<Button>(alert, "btn_connect_to_server"));
+            var tab = Home();
+            var switcher = Find<Sharpnado.Tabs.ViewSwitcher>(tab, "Switcher");
+            Until(() => switcher.Children.Count == 3 && ((ContentView)switcher.Children[1]).Content is ScrollView home && home.Content is Grid, "the home sections");
+            Assert.Equal(5, Run(() => ((Grid)((ScrollView)((ContentView)switcher.Children[1]).Content).Content).RowDefinitions.Count));
         }
     }
 
