@@ -39,11 +39,12 @@ namespace DrariVia.Tests
             listener.Stop();
             StaticVariable.AddressApi = Url + "/api/";
             StaticVariable.addressSite = Url + "/";
+            // A fresh start, as a new process would have: no customer, no cached groups, no connections kept.
             StaticVariable.ClearInformation();
             StaticVariable.list_group_product.Clear();
+            StaticVariable.client = new System.Net.Http.HttpClient();
             StartApi();
             AndroidHost.Start("DrariVia.Droid");
-            Run(() => { while (PopupNavigation.Instance.PopupStack.Count > 0) PopupNavigation.Instance.PopAsync().Wait(); });
         }
 
         protected void StartApi()
@@ -61,8 +62,16 @@ namespace DrariVia.Tests
 
         public void Dispose()
         {
-            AndroidHost.Stop();
-            StopApi();
+            try
+            {
+                // Popups left open close on the app that showed them, before its loop stops.
+                Run(() => { while (Popups.Count > 0) PopupNavigation.Instance.PopAsync().Wait(); });
+            }
+            finally
+            {
+                AndroidHost.Stop();
+                StopApi();
+            }
         }
 
         protected static void Run(Action step) => AndroidHost.Run(step);

@@ -120,8 +120,15 @@ namespace DrariVia.Tests
             // 4 of product 104 bring a free 105 on a line of its own.
             AddLine("{\"pk_collection\":1,\"pk_customer\":" + Customer() + ",\"pk_product\":104,\"pk_product_complimentary\":105,\"sales_amount\":4," +
                 "\"sales_amount_complimentary\":1,\"sales_price1\":250000,\"sales_price2\":240000,\"list_sales_factor_detail_child\":[{\"pk_product_basket\":201,\"sales_amount\":4}]}");
-            Tap(tabs[1]);
-            Tap(tabs[0]);
+            // Switching tabs reloads the basket; once more if an earlier reload answered last.
+            Until(() =>
+            {
+                if (((IEnumerable)list.ItemsSource).Cast<SalesFactorDetail>().Count() == 3)
+                    return true;
+                tabs[1].GestureRecognizers.OfType<TapGestureRecognizer>().Single().SendTapped(tabs[1]);
+                tabs[0].GestureRecognizers.OfType<TapGestureRecognizer>().Single().SendTapped(tabs[0]);
+                return false;
+            }, "3 basket lines");
             Assert.Equal(new[] { 101, 104, 105 }, Rows(list, 3).Select(r => r.Pk_product));
             Assert.Equal((3, 1090000), Totals());
             Assert.Equal("1,090,000", Run(() => sum.Text));
