@@ -5,11 +5,15 @@ using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.DependencyInjection;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
+using Newtonsoft.Json.Linq;
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
+using System.Net.Http;
 using System.Net.Sockets;
+using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Xamarin.Forms;
@@ -77,6 +81,7 @@ namespace DrariVia.Tests
         protected static void Run(Action step) => AndroidHost.Run(step);
         protected static T Run<T>(Func<T> step) => AndroidHost.Run(step);
         protected static void Run(Func<Task> step) => AndroidHost.Run(step);
+        protected static T Run<T>(Func<Task<T>> step) => AndroidHost.Run(step);
 
         /// <summary>Waits until the condition, read on the main loop, holds.</summary>
         protected static void Until(Func<bool> condition, string what = "the condition", int seconds = 15)
@@ -89,6 +94,21 @@ namespace DrariVia.Tests
                 Thread.Sleep(30);
             }
         }
+
+        /// <summary>The rows a list shows, once it shows count of them.</summary>
+        protected static List<T> Rows<T>(ListView list, int count)
+        {
+            Until(() => list.ItemsSource is IEnumerable rows && rows.Cast<T>().Count() == count, count + " rows");
+            return Run(() => ((IEnumerable)list.ItemsSource).Cast<T>().ToList());
+        }
+
+        /// <summary>Posts a basket line as ProductPage does; gives the customer key of the reply.</summary>
+        protected static int AddLine(string json) => Run(async () =>
+        {
+            var reply = await StaticVariable.client.PostAsync(StaticVariable.AddressApi + "SalesFactorDetailAdd", new StringContent(json, Encoding.UTF8, "application/json"));
+            reply.EnsureSuccessStatusCode();
+            return JObject.Parse(await reply.Content.ReadAsStringAsync()).Value<int>("pk_customer");
+        });
 
         protected static IReadOnlyList<PopupPage> Popups => PopupNavigation.Instance.PopupStack;
 

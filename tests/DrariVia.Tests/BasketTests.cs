@@ -7,8 +7,6 @@ using DrariVia.Pages.Product;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net.Http;
-using System.Text;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xunit;
@@ -32,7 +30,7 @@ namespace DrariVia.Tests
             Click(Find<ImageButton>(product, "btn_add_count"));
             Click(Find<ImageButton>(product, "btn_add_count"));
             Click(Find<Button>(product, "btn_register"));
-            Assert.Equal(new[] { 102 }, Rows(list, 1).Select(r => r.Pk_product));
+            Assert.Equal(new[] { 102 }, Rows<SalesFactorDetail>(list, 1).Select(r => r.Pk_product));
             Assert.Equal("160,000", Run(() => sum.Text));
             Assert.Equal(1, Run(() => StaticVariable.Information.Count_sales_factor));
 
@@ -50,7 +48,7 @@ namespace DrariVia.Tests
             Assert.Single(Store.Basket(Customer()));
             Click(RowButton(list, 102, "trash_icon.png"));
             Assert.Contains("پنیر سفید 400 گرمی", Answer(true));
-            Rows(list, 0);
+            Rows<SalesFactorDetail>(list, 0);
             Assert.Empty(Store.Basket(Customer()));
             Assert.Equal("0", Run(() => sum.Text));
             Assert.Equal("0", Run(() => tab.count_order));
@@ -64,7 +62,7 @@ namespace DrariVia.Tests
             Run(() => Top.Navigation.PushAsync(new ListOrderProductPage()));
             var page = Current<ListOrderProductPage>();
             var list = Find<ListView>(page, "list_sales_factor_Detail");
-            Assert.Equal(new[] { 101 }, Rows(list, 1).Select(r => r.Pk_product));
+            Assert.Equal(new[] { 101 }, Rows<SalesFactorDetail>(list, 1).Select(r => r.Pk_product));
             Assert.Equal("1", Run(() => page.FindByName<Label>("lbl_count_order_product").Text));
             Assert.Equal("81,000", Run(() => page.FindByName<Label>("lbl_sum_order_product").Text));
 
@@ -82,7 +80,7 @@ namespace DrariVia.Tests
 
             Click(RowButton(list, 101, "trash_icon.png"));
             Answer(true);
-            Rows(list, 0);
+            Rows<SalesFactorDetail>(list, 0);
             Assert.Empty(Store.Basket(1));
             Assert.Equal("0", Run(() => page.FindByName<Label>("lbl_count_order_product").Text));
             Assert.Equal("0", Run(() => page.FindByName<Label>("lbl_sum_order_product").Text));
@@ -104,7 +102,7 @@ namespace DrariVia.Tests
 
             // Edited from the basket, the line takes the new amount (5, at the first tier's price) and the count stays.
             Tap(tabs[0]);
-            Rows(list, 1);
+            Rows<SalesFactorDetail>(list, 1);
             Click(RowButton(list, 101, "edit_icon.png"));
             product = Current<ProductPage>();
             var count = Find<Label>(product, "lbl_count");
@@ -129,13 +127,13 @@ namespace DrariVia.Tests
                 tabs[0].GestureRecognizers.OfType<TapGestureRecognizer>().Single().SendTapped(tabs[0]);
                 return false;
             }, "3 basket lines");
-            Assert.Equal(new[] { 101, 104, 105 }, Rows(list, 3).Select(r => r.Pk_product));
+            Assert.Equal(new[] { 101, 104, 105 }, Rows<SalesFactorDetail>(list, 3).Select(r => r.Pk_product));
             Assert.Equal((3, 1090000), Totals());
             Assert.Equal("1,090,000", Run(() => sum.Text));
 
             Click(RowButton(list, 104, "trash_icon.png"));
             Answer(true);
-            Assert.Equal(new[] { 101 }, Rows(list, 1).Select(r => r.Pk_product));
+            Assert.Equal(new[] { 101 }, Rows<SalesFactorDetail>(list, 1).Select(r => r.Pk_product));
             Assert.Equal((1, 130000), Totals());
             Assert.Equal("1", Run(() => tab.count_order));
             Assert.Equal("130,000", Run(() => sum.Text));
@@ -168,13 +166,6 @@ namespace DrariVia.Tests
             return page;
         }
 
-        /// <summary>The lines the list shows, once it shows count of them.</summary>
-        private static List<SalesFactorDetail> Rows(ListView list, int count)
-        {
-            Until(() => list.ItemsSource is IEnumerable rows && rows.Cast<SalesFactorDetail>().Count() == count, count + " basket lines");
-            return Run(() => ((IEnumerable)list.ItemsSource).Cast<SalesFactorDetail>().ToList());
-        }
-
         /// <summary>A button of the product's line, in the cell the list builds for it.</summary>
         private static ImageButton RowButton(ListView list, int pk_product, string icon) => Run(() =>
         {
@@ -188,8 +179,5 @@ namespace DrariVia.Tests
 
         private static int Customer() => Run(() => int.Parse(Function.File.ReadFromFile(Enum.VariableFile.Pk_customer)));
 
-        /// <summary>Posts a basket line as ProductPage does.</summary>
-        private static void AddLine(string json) => Run(async () =>
-            (await StaticVariable.client.PostAsync(StaticVariable.AddressApi + "SalesFactorDetailAdd", new StringContent(json, Encoding.UTF8, "application/json"))).EnsureSuccessStatusCode());
     }
 }

@@ -1,10 +1,7 @@
 using DrariVia.Enum;
 using DrariVia.Pages;
 using DrariVia.Pages.Customer;
-using Newtonsoft.Json.Linq;
 using System.Linq;
-using System.Net.Http;
-using System.Text;
 using Xamarin.Forms;
 using Xunit;
 using XF.Material.Forms.UI;
@@ -20,13 +17,8 @@ namespace DrariVia.Tests
             Home();
             var first = Menu;
             // A guest's line, added as ProductPage adds it: the returned customer key is stored.
-            Run(async () =>
-            {
-                var reply = await Function.StaticVariable.client.PostAsync(Function.StaticVariable.AddressApi + "SalesFactorDetailAdd", new StringContent(
-                    "{\"pk_collection\":1,\"pk_customer\":0,\"pk_product\":105,\"sales_amount\":2,\"sales_price1\":20000,\"sales_price2\":20000}",
-                    Encoding.UTF8, "application/json"));
-                AppFile.WriteToFile(VariableFile.Pk_customer, JObject.Parse(await reply.Content.ReadAsStringAsync()).Value<int>("pk_customer").ToString());
-            });
+            int guest = AddLine("{\"pk_collection\":1,\"pk_customer\":0,\"pk_product\":105,\"sales_amount\":2,\"sales_price1\":20000,\"sales_price2\":20000}");
+            Run(() => AppFile.WriteToFile(VariableFile.Pk_customer, guest.ToString()));
             var page = OpenLogIn();
             var mobile = Field(page, "txt_mobile");
             var password = Field(page, "txt_password");

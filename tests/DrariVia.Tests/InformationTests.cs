@@ -22,7 +22,7 @@ namespace DrariVia.Tests
             LogIn();
             var list_page = OrderTests.OpenFromMenu<ListSmsPage>("grid_sms");
             var list = Find<ListView>(list_page, "list_sms");
-            var unread = OrderTests.Rows<Models.Sms>(list, 3).Single(m => m.Pkey == 3);
+            var unread = Rows<Models.Sms>(list, 3).Single(m => m.Pkey == 3);
             Assert.False(unread.Is_read);
 
             Run(() => list.SelectedItem = unread);
@@ -47,7 +47,7 @@ namespace DrariVia.Tests
             Click(Find<Button>(page, "btn_roll"));
             var rules_page = Current<ListRollPage>();
             var rules = Find<ListView>(rules_page, "list_roll");
-            var rule = OrderTests.Rows<Models.Roll>(rules, 2)[1];
+            var rule = Rows<Models.Roll>(rules, 2)[1];
             Run(() => rules.SelectedItem = rule);
             var rule_page = Current<RollPage>();
             Assert.Equal(("بازگشت کالا", "کالای آسیب دیده هنگام تحویل به مامور ارسال برگردانده شود."),
@@ -67,7 +67,7 @@ namespace DrariVia.Tests
 
             StartApi();
             Click(Find<Button>(alert, "btn_connect_to_server"));
-            Assert.Equal(new[] { 101, 102, 103, 104, 105 }, OrderTests.Rows<Models.Product_list>(list, 5).Select(p => p.Pkey));
+            Assert.Equal(new[] { 101, 102, 103, 104, 105 }, Rows<Models.Product_list>(list, 5).Select(p => p.Pkey));
             Idle();
             Assert.Empty(Popups);
         }

@@ -5,11 +5,8 @@ using DrariVia.Pages.Customer;
 using DrariVia.Pages.Order;
 using DrariVia.Pages.SalesFactor;
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net.Http;
-using System.Text;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xunit;
@@ -159,13 +156,6 @@ namespace DrariVia.Tests
             return Current<T>();
         }
 
-        /// <summary>The rows a list shows, once it shows count of them.</summary>
-        internal static List<T> Rows<T>(ListView list, int count)
-        {
-            Until(() => list.ItemsSource is IEnumerable rows && rows.Cast<T>().Count() == count, count + " rows");
-            return Run(() => ((IEnumerable)list.ItemsSource).Cast<T>().ToList());
-        }
-
         /// <summary>A button of a row, in the cell the list builds for it.</summary>
         private static T CellButton<T>(ListView list, int row, Func<T, bool> which) where T : View =>
             Run(() => Descendants(((ViewCell)((ITemplatedItemsView<Cell>)list).TemplatedItems[row]).View).OfType<T>().Single(which));
@@ -173,9 +163,7 @@ namespace DrariVia.Tests
         /// <summary>Signed in with one basket line (posted as ProductPage does), checks out from the basket tab and selects the address.</summary>
         private CompleteSalesFactorPage Checkout()
         {
-            Run(async () => (await StaticVariable.client.PostAsync(StaticVariable.AddressApi + "SalesFactorDetailAdd", new StringContent(
-                "{\"pk_collection\":1,\"pk_customer\":1,\"pk_product\":102,\"sales_amount\":1,\"sales_price1\":80000,\"sales_price2\":80000}",
-                Encoding.UTF8, "application/json"))).EnsureSuccessStatusCode());
+            AddLine("{\"pk_collection\":1,\"pk_customer\":1,\"pk_product\":102,\"sales_amount\":1,\"sales_price1\":80000,\"sales_price2\":80000}");
             LogIn();
             var tab = Home();
             Tap(Run(() => tab.FindByName<Sharpnado.Tabs.TabHostView>("tabHostView").Tabs[0]));
