@@ -129,6 +129,7 @@ namespace DrariVia.Tests
             }, "3 basket lines");
             Assert.Equal(new[] { 101, 104, 105 }, Rows<SalesFactorDetail>(list, 3).Select(r => r.Pk_product));
             Assert.Equal((3, 1090000), Totals());
+            Assert.Equal("3", Run(() => tab.count_order));
             Assert.Equal("1,090,000", Run(() => sum.Text));
 
             Click(RowButton(list, 104, "trash_icon.png"));

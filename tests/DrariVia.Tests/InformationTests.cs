@@ -73,7 +73,7 @@ namespace DrariVia.Tests
         }
 
         [Fact]
-        public void Lost_connection_at_start_retry_lays_the_home_tab_out_once_the_server_is_back()
+        public void Lost_connection_at_start_retry_lays_the_home_tab_out_once_the_server_is_back_and_a_leaf_group_opens_once()
         {
             Home();
             AndroidHost.Stop();
@@ -85,7 +85,16 @@ namespace DrariVia.Tests
             var tab = Home();
             var switcher = Find<Sharpnado.Tabs.ViewSwitcher>(tab, "Switcher");
             Until(() => switcher.Children.Count == 3 && ((ContentView)switcher.Children[1]).Content is ScrollView home && home.Content is Grid, "the home sections");
-            Assert.Equal(5, Run(() => ((Grid)((ScrollView)((ContentView)switcher.Children[1]).Content).Content).RowDefinitions.Count));
+            Assert.Equal(6, Run(() => ((Grid)((ScrollView)((ContentView)switcher.Children[1]).Content).Content).RowDefinitions.Count));
+
+            Tap(Run(() => tab.FindByName<Sharpnado.Tabs.TabHostView>("tabHostView").Tabs[2]));
+            Until(() => tab.Title == "لیست گروه های اصلی", "the root groups");
+            var groups = Run(() => (ListView)((ContentView)switcher.Children[2]).Content);
+            Run(() => groups.SelectedItem = StaticVariable.list_group_product.Single(g => g.Pkey == 1));
+            Until(() => tab.Title == "لیست زیرگروه های لبنیات", "the subgroups");
+            Run(() => groups.SelectedItem = StaticVariable.list_group_product.Single(g => g.Pkey == 3));
+            Current<ListProductPage>();
+            Assert.Single(Run(() => Top.Navigation.NavigationStack.OfType<ListProductPage>().ToList()));
         }
     }
 

@@ -15,6 +15,8 @@ namespace DrariVia.Tests
         {
             var page = OpenFromHome(104);
             Assert.Equal("برنج ایرانی", Text(page, "lbl_name_product"));
+            // Before any tier is reached, the offer still to be reached is listed.
+            Assert.Equal(new[] { "خرید 4 کیلو به بالا: یک کره 50 گرمی هدیه" }, Run(() => page.FindByName<StackLayout>("stack_complimentary").Children.OfType<Label>().Select(l => l.Text).ToList()));
             Click(Find<Button>(page, "btn_register"));
             Assert.Equal("لطفا تعداد محصول درخواستی را وارد کنید", Answer(false));
             Assert.Empty(Lines(104));

@@ -703,11 +703,12 @@ namespace DrariVia.Pages
         }
 
         /// <summary>
-        /// The ListView is created once as a field. The handler is attached only here, so calling
-        /// this again would subscribe twice.
+        /// The ListView is created once as a field and this runs on every build, so the handler is
+        /// taken off before it is attached and stays subscribed once.
         /// </summary>
         private View CreateListGroup()
         {
+            _listView_group.ItemSelected -= ListView_group_ItemSelected;
             _listView_group.ItemSelected += ListView_group_ItemSelected;
             _listView_group.ItemTemplate = new DataTemplate(typeof(CustomCell_group));
             return _listView_group;
@@ -891,6 +892,7 @@ namespace DrariVia.Pages
                     // The server list is treated as the source of truth for the badge count and
                     // the total.
                     StaticVariable.Information.Count_sales_factor = _list_sales_factor_detail.Count();
+                    count_order = StaticVariable.Information.Count_sales_factor.ToString();
                     StaticVariable.Information.Sum_sales_factor = _list_sales_factor_detail.Sum(p => p.Sum_price);
                     _lbl_sum_order.Text = StringFormat.SeparatorOfFigures(StaticVariable.Information.Sum_sales_factor.ToString());
                 }

@@ -37,9 +37,10 @@ namespace DrariVia.Pages.Product
         private double _sales_price2_result;
         /// <summary>
         /// The value -1 means no offer is currently selected. It is compared against every new
-        /// selection to decide whether to redraw.
+        /// selection to decide whether to redraw, so it starts at -2, which no selection takes,
+        /// and the first call draws the offers.
         /// </summary>
-        private int index_complimentary = -1;
+        private int index_complimentary = -2;
         private double _count_complimentary = 0;
         private int _type_complimentary = -1;
         private TypeConnect _type_connect = TypeConnect.None;
