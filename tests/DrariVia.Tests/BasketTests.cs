@@ -33,6 +33,9 @@ namespace DrariVia.Tests
             Assert.Equal(new[] { 102 }, Rows<SalesFactorDetail>(list, 1).Select(r => r.Pk_product));
             Assert.Equal("160,000", Run(() => sum.Text));
             Assert.Equal(1, Run(() => StaticVariable.Information.Count_sales_factor));
+            // The line's cell captions its total as a total.
+            var texts = Run(() => Descendants(((ViewCell)((ITemplatedItemsView<Cell>)list).TemplatedItems[0]).View).OfType<Label>().Select(l => l.Text).ToList());
+            Assert.Equal("جمع قابل پرداخت: ", texts[texts.IndexOf("160,000") - 1]);
 
             Click(RowButton(list, 102, "edit_icon.png"));
             product = Current<ProductPage>();

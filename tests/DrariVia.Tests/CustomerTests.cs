@@ -127,6 +127,14 @@ namespace DrariVia.Tests
             Tap(Find<Grid>(menu, "grid_profile"));
             var page = Current<ProfilePage>();
             Assert.Equal(new[] { "1370", "مرداد", "09" }, Run(() => new[] { "lbl_year", "lbl_month", "lbl_day" }.Select(n => page.FindByName<Label>(n).Text).ToArray()));
+            // The day picker offers the chosen month's days; a month too short for the day resets it.
+            var day = Find<Label>(page, "lbl_day");
+            Tap(Run(() => (View)day.Parent));
+            Choose("31");
+            Until(() => day.Text == "31", "the 31st");
+            Tap(Run(() => (View)page.FindByName<Label>("lbl_month").Parent));
+            Choose("مهر");
+            Until(() => day.Text == "01", "the day to reset");
             var name = Field(page, "txt_name");
             Assert.Equal("علی", Run(() => name.Text));
             Assert.Equal("نام را وارد کنید", Refused(page, "btn_update", name, " "));
@@ -137,7 +145,7 @@ namespace DrariVia.Tests
             lock (Store)
             {
                 var customer = Store.customers.Single(c => c.pkey == 1);
-                Assert.Equal(("رضا", "1370/05/09", "88776655"), (customer.name_customer, customer.brithDay, customer.phone));
+                Assert.Equal(("رضا", "1370/07/01", "88776655"), (customer.name_customer, customer.brithDay, customer.phone));
             }
             OpenMenu();
             Assert.Equal("رضا رضایی", Find<Label>(menu, "lbl_name_user").Text);

@@ -85,7 +85,7 @@ namespace DrariVia.Tests
             var tab = Home();
             var switcher = Find<Sharpnado.Tabs.ViewSwitcher>(tab, "Switcher");
             Until(() => switcher.Children.Count == 3 && ((ContentView)switcher.Children[1]).Content is ScrollView home && home.Content is Grid, "the home sections");
-            Assert.Equal(6, Run(() => ((Grid)((ScrollView)((ContentView)switcher.Children[1]).Content).Content).RowDefinitions.Count));
+            Assert.Equal(7, Run(() => ((Grid)((ScrollView)((ContentView)switcher.Children[1]).Content).Content).RowDefinitions.Count));
 
             Tap(Run(() => tab.FindByName<Sharpnado.Tabs.TabHostView>("tabHostView").Tabs[2]));
             Until(() => tab.Title == "لیست گروه های اصلی", "the root groups");

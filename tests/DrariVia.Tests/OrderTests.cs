@@ -3,6 +3,7 @@ using DrariVia.Function;
 using DrariVia.Models;
 using DrariVia.Pages.Customer;
 using DrariVia.Pages.Order;
+using DrariVia.Pages.Popup;
 using DrariVia.Pages.SalesFactor;
 using System;
 using System.Collections.Generic;
@@ -37,7 +38,12 @@ namespace DrariVia.Tests
             lock (Store) Assert.Single(Store.addresses);
 
             Run(() => page.FindByName<Editor>("txt_address").Text = "خیابان امیرکبیر، پلاک 5");
+            // Saved while the server is down, the address is sent again when the no-connection alert closes.
+            StopApi();
             Click(Find<Button>(page, "btn_add"));
+            var alert = Popup<PageAlertNoConnection>();
+            StartApi();
+            Click(Find<Button>(alert, "btn_connect_to_server"));
             Current<ListAddressCustomerPage>();
             Assert.Equal(2, Rows<CustomerAddress>(list, 2)[1].Pkey);
             lock (Store)

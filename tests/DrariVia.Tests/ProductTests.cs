@@ -52,7 +52,7 @@ namespace DrariVia.Tests
         [InlineData(101, 4, "27,000", "10%", null, null, 0)]                   // under the tiers: the product's own price
         [InlineData(101, 5, "26,000", "13%", null, null, 0)]                   // type 1: 1,000 off each
         [InlineData(101, 10, "25,650", "5%", null, null, 0)]                   // type 2: 5 percent off
-        [InlineData(101, 20, "24,300", "10%", null, null, 0)]                  // the last tier's 10 reached twice: 5 percent twice
+        [InlineData(101, 20, "25,650", "5%", null, null, 0)]                   // the last tier's 10 reached twice: its 5 percent once
         [InlineData(102, 3, "80,000", "", "5000", null, 0)]                    // type 3: cash
         [InlineData(102, 6, "80,000", "", "10000", null, 0)]                   // past the last tier: once per full 3
         [InlineData(104, 4, "240,000", "4%", null, "+1 عدد کره 50 گرمی", 1)]  // type 4: a free product
@@ -87,6 +87,7 @@ namespace DrariVia.Tests
         public void Quantity_steps_stop_at_max_order_the_amount_never_falls_to_zero_and_a_basket_may()
         {
             var page = Open(101); // max order 20, step 1
+            var slide = Find<CarouselView>(page, "Carousel_slide");
             var plus = Find<ImageButton>(page, "btn_add_count");
             var minus = Find<ImageButton>(page, "btn_minus_count");
             Click(plus);
@@ -95,7 +96,7 @@ namespace DrariVia.Tests
             for (int i = 0; i < 21; i++)
                 Click(plus);
             Assert.Equal("20", Text(page, "lbl_count"));
-            Assert.Equal("486,000", Text(page, "lbl_sum_price"));
+            Assert.Equal("513,000", Text(page, "lbl_sum_price"));
 
             page = Open(104); // baskets 201 and 202, max order 10
             var basket201 = BasketButtons(page, 201);
@@ -106,6 +107,12 @@ namespace DrariVia.Tests
             for (int i = 0; i < 10; i++)
                 Click(basket201.minus);
             Assert.Equal("0", Text(page, "lbl_count"));
+
+            // Left, a product's picture timer (every 15 s) stops: its slide stays where it was.
+            Run(() => Top.Navigation.PopToRootAsync());
+            int position = Run(() => slide.Position);
+            System.Threading.Thread.Sleep(16000);
+            Assert.Equal(position, Run(() => slide.Position));
         }
 
         /// <summary>Opens the product from the home tab's special products, as a user taps it.</summary>

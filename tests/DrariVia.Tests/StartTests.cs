@@ -11,7 +11,10 @@ namespace DrariVia.Tests
         {
             var tab = Home();
             var sections = Run(() => Function.StaticVariable.Information.list_page_home_collection.Select(p => p.Type_desing).ToList());
-            Assert.Equal(new[] { 0, 1, 2, 3, 4, 2 }, sections);
+            // The last group grid (type_view 0) takes its section's width as its column divisor.
+            Assert.Equal(new[] { 0, 1, 2, 3, 4, 2, 1 }, sections);
+            var tile = Tile(tab, "7,1");
+            Assert.Equal(180d, Run(() => tile.WidthRequest));
             Assert.Equal("0", Run(() => tab.count_order));
 
             // A tile whose set has offers opens its products; one with none opens its group in the groups tab.

@@ -112,7 +112,7 @@ namespace DrariVia.Pages
             var lbl_value3 = new Label { Style = (Style)Application.Current.Resources["style_lbl_number_black"] };
             lbl_value3.SetBinding(Label.TextProperty, "Sales_amount");
 
-            var lbl_field4 = new Label { Style = (Style)Application.Current.Resources["style_lbl_field_list"], Margin = new Thickness(0,0,50,0), Text = "فی فروشگاه: "};
+            var lbl_field4 = new Label { Style = (Style)Application.Current.Resources["style_lbl_field_list"], Margin = new Thickness(0,0,50,0), Text = "جمع قابل پرداخت: "};
             var lbl_value4 = new Label { Style = (Style)Application.Current.Resources["style_lbl_number_black"] };
             lbl_value4.SetBinding(Label.TextProperty, "Sum_price_format");
 

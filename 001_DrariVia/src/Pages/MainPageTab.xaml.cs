@@ -364,7 +364,7 @@ namespace DrariVia.Pages
                                 break;
                             //grid
                             case 1:
-                                grid.Children.Add(Create_colletion_group(row_page_home.Pkey, row_page_home.List_page_home_object_detail.ToList(), row_page_home.Type_view, true, 0, 0), 0, index_row);
+                                grid.Children.Add(Create_colletion_group(row_page_home.Pkey, row_page_home.List_page_home_object_detail.ToList(), row_page_home.Type_view, true, 0, row_page_home.Width), 0, index_row);
                                 break;
                             //product
                             case 2:
@@ -513,10 +513,9 @@ namespace DrariVia.Pages
                     int width = width_fix;
                     if (type_view == 0)
                     {
-                        // With type_view 0, width_fix is a column divisor. For example, a 375 wide
-                        // screen gives (375-15)/60 = 6, and each tile width is row.Width * 6. A
-                        // width_fix of 0 throws DivideByZeroException, which the case 1 call
-                        // passes.
+                        // With type_view 0, width_fix is a column divisor, the section's width.
+                        // For example, a 375 wide screen gives (375-15)/60 = 6, and each tile
+                        // width is row.Width * 6.
                         count_group = (StaticVariable.widthScreen - 15) / width_fix;
                     }
                     StackLayout stackLayout_good = new StackLayout()

@@ -364,7 +364,10 @@ namespace DrariVia.Pages.Customer
                     var disappearingCommand = new PageAlertNoConnection();
                     disappearingCommand.Disappearing += PageAlertNoConnection_Disappearing;
 
-                    await Function.Popup.Message_try_catchAsync(ex);
+                    // Send is recorded only when the server could not be reached, so closing the
+                    // alert repeats the save.
+                    if (await Function.Popup.Message_try_catchAsync(ex))
+                        _type_connect = TypeConnect.Send;
                 }
             }
         }

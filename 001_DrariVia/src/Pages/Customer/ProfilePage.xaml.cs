@@ -39,8 +39,8 @@ namespace DrariVia.Pages.Customer
             _indexMonth_weddingDay = _indexMonth_brithDay = persianCalendar.GetMonth(DateTime.Now);
             lbl_month_weddingDay.Text = lbl_month.Text = Date.NameMonth(_indexMonth_brithDay);
             lbl_day_weddingDay.Text = lbl_day.Text = Date.FormatNumberLenght(persianCalendar.GetDayOfMonth(DateTime.Now), 2);
-            // The day list is built once from the current month. Choosing another month in either
-            // picker does not rebuild it, so both day pickers offer this month's days.
+            // The day list starts from the current month. Each day picker offers the days of its
+            // own chosen month.
             FillListDay(_indexMonth_brithDay);
             FillCustomerAsync();
         }
@@ -70,6 +70,7 @@ namespace DrariVia.Pages.Customer
         }
         private async void TapGestureRecognizer_day_brithday_TappedAsync(object sender, EventArgs e)
         {
+            FillListDay(_indexMonth_brithDay);
             var checkedIndex = await XF.Material.Forms.UI.Dialogs.MaterialDialog.Instance.SelectActionAsync("روز تولد را انتخاب کنید", _list_day);
             if (checkedIndex != -1)
             {
@@ -83,6 +84,7 @@ namespace DrariVia.Pages.Customer
             {
                 _indexMonth_brithDay = checkedIndex + 1;
                 lbl_month.Text = _list_month[checkedIndex];
+                FillListDay(_indexMonth_brithDay);
             }
         }
         private async void TapGestureRecognizer_year_brithday_TappedAsync(object sender, EventArgs e)
@@ -113,10 +115,11 @@ namespace DrariVia.Pages.Customer
         }
         private async void TapGestureRecognizer_day_weddingDay_TappedAsync(object sender, EventArgs e)
         {
-            var checkedIndex = await XF.Material.Forms.UI.Dialogs.MaterialDialog.Instance.SelectActionAsync("روز ازدواج را انتخاب کنید", _list_day);
+            var list_day = Date.ListDay(_indexMonth_weddingDay);
+            var checkedIndex = await XF.Material.Forms.UI.Dialogs.MaterialDialog.Instance.SelectActionAsync("روز ازدواج را انتخاب کنید", list_day);
             if (checkedIndex != -1)
             {
-                lbl_day_weddingDay.Text = _list_day[checkedIndex];
+                lbl_day_weddingDay.Text = list_day[checkedIndex];
             }
         }
         private async void TapGestureRecognizer_month_weddingDay_TappedAsync(object sender, EventArgs e)
@@ -126,6 +129,10 @@ namespace DrariVia.Pages.Customer
             {
                 _indexMonth_weddingDay = checkedIndex + 1;
                 lbl_month_weddingDay.Text = _list_month[checkedIndex];
+                // A day past the new month's end falls back to "01", as FillListDay does for the
+                // birth day.
+                if (!Date.ListDay(_indexMonth_weddingDay).Contains(lbl_day_weddingDay.Text))
+                    lbl_day_weddingDay.Text = "01";
             }
         }
         private async void TapGestureRecognizer_year_weddingDay_TappedAsync(object sender, EventArgs e)
@@ -226,8 +233,8 @@ namespace DrariVia.Pages.Customer
                 await loadingDialog.DismissAsync();
                 var PageAlertNoConnection = new Pages.Popup.PageAlertNoConnection();
                 PageAlertNoConnection.Disappearing += PageAlertNoConnection_Disappearing;
-                // The retry kind is recorded only when Message_try_catchAsync returns true. The
-                // popup created above is subscribed but never pushed here.
+                // The retry kind is recorded only when Message_try_catchAsync returns true; that
+                // call shows the popup created above.
                 if (await Function.Popup.Message_try_catchAsync(ex))
                 {
                     _type_connect = Enum.TypeConnect.Received;
@@ -326,7 +333,7 @@ namespace DrariVia.Pages.Customer
             // posts to CustomerUpdate and pops the page.
             if (_is_register)
             {
-                using (var loadingDialog = await Function.Popup.Loading_dialogAsync(Enum.TypeloadingDialog.Update))
+                using (var loadingDialog = await Function.Popup.Loading_dialogAsync(Enum.TypeloadingDialog.Register))
                 {
                     try
                     {
@@ -381,7 +388,7 @@ namespace DrariVia.Pages.Customer
             }
             else
             {
-                var loadingDialog = await Function.Popup.Loading_dialogAsync(Enum.TypeloadingDialog.Register);
+                var loadingDialog = await Function.Popup.Loading_dialogAsync(Enum.TypeloadingDialog.Update);
                 try
                 {
                     var uri = new Uri(string.Format(StaticVariable.AddressApi + "CustomerUpdate"));

@@ -108,8 +108,9 @@ namespace DrariVia.Pages.Product
                     _att.Add("pk_model", _pk_model);
                     // Text is trimmed before it is sent, so a search made of spaces returns the
                     // same as an empty one. The server filter and the local filter in the
-                    // Completed handler can therefore differ on spacing.
-                    _att.Add("name_product", txt_name_search.Text.Trim());
+                    // Completed handler can therefore differ on spacing. A field never typed into
+                    // sends "".
+                    _att.Add("name_product", (txt_name_search.Text ?? "").Trim());
                     _att.Add("pk_group", _pk_group);
                     var _json = _att;
 

@@ -47,8 +47,8 @@ namespace DrariVia.Pages.Product
             var count_reapet = (double)1; //تعداد دفعاتی که قابل دوباره اجرت شدن است
             // If no tier has a Max_count above the sales amount, the current tier is the last one,
             // so the reward repeats once per full Min_count. For example, 25 units with Min_count
-            // 10 gives Floor(2.5) = 2 repeats.
-            if (_product.List_product_complimentary.Where(p => p.Max_count > _sales_amount).Count() == 0) //، چک کردم که در سطوح هدیه بعدی، باز هم سرهم شدن جایزه ها ممکن هست یا خیر
+            // 10 gives Floor(2.5) = 2 repeats. A percentage (type 2) is given once.
+            if (row_complimentary.Discount_type != 2 && _product.List_product_complimentary.Where(p => p.Max_count > _sales_amount).Count() == 0) //، چک کردم که در سطوح هدیه بعدی، باز هم سرهم شدن جایزه ها ممکن هست یا خیر
             {
                 count_reapet = Math.Floor(_sales_amount / row_complimentary.Min_count);
             }
@@ -59,9 +59,8 @@ namespace DrariVia.Pages.Product
             // tier.
             if (_count_complimentary == count_reapet * row_complimentary.Amount && _type_complimentary == row_complimentary.Discount_type)
                 return;
-            // For a percentage tier the amount is a percent and must not be scaled by repeats in
-            // any way the other cases would not accept. The product of repeats and Amount is
-            // stored for all four types alike.
+            // The product of repeats and Amount is stored for all four types alike; a percentage
+            // tier always has one repeat, so its percent stays as given.
             _count_complimentary = count_reapet * row_complimentary.Amount;
             _type_complimentary = row_complimentary.Discount_type;
 

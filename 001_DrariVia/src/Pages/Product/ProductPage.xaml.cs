@@ -269,6 +269,9 @@ namespace DrariVia.Pages.Product
                         {
                             // تایمر تغییر مکان تصاریی را اجرا می کنیم
                             Device.StartTimer(TimeSpan.FromSeconds(15), () => {
+                                // The timer ends once the page has left the navigation stack.
+                                if (Parent == null)
+                                    return false;
                                 // The slide moves forward every 15 seconds and wraps to the first
                                 // picture after the last one.
                                 if (Carousel_slide.Position < _product.List_product_pic.Count() - 1)
@@ -279,7 +282,7 @@ namespace DrariVia.Pages.Product
                                 {
                                     Carousel_slide.Position = 0;
                                 }
-                                // Returning true keeps the timer repeating for as long as it runs.
+                                // Returning true keeps the timer repeating while the page is open.
                                 return true;// true for repeating
                             });
                         }
@@ -441,6 +444,8 @@ namespace DrariVia.Pages.Product
                     stack_complimentary.Children.Clear();
                     // ایندکس جدید را می گذاریم
                     index_complimentary = index;
+                    // A new tier is always drawn, even with the same reward count and type.
+                    _type_complimentary = -1;
                     // اگر ایندکس پیدا شده درست بود
                     if (index_complimentary != -1)
                     {
