@@ -21,7 +21,7 @@ namespace DrariVia.Pages.Product
             InitializeComponent();
             Carousel_slide.ItemTemplate = LoadDataTemplate();
             CollectionView_product_basket.ItemTemplate = basketItemTemplate;
-            list_information.ItemTemplate = new DataTemplate(new az { parentValues = new object[] { this } }.LoadDataTemplate);
+            list_information.ItemTemplate = new DataTemplate(new DescriptionTemplate { parentValues = new object[] { this } }.LoadDataTemplate);
             _pk_product = Pk_product;
             // The load is started without awaiting it, so the page is shown before the product
             // data arrives. Any failure is handled inside FillAsync.

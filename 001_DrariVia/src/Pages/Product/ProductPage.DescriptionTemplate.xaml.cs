@@ -7,7 +7,7 @@ namespace DrariVia.Pages.Product
 {
     public partial class ProductPage : TabbedPage
     {
-        private sealed partial class az
+        private sealed class DescriptionTemplate
         {
             internal object[] parentValues;
 
@@ -25,31 +25,23 @@ namespace DrariVia.Pages.Product
                 Label titleLabel = new Label();
                 Label bodyLabel = new Label();
 
-                frame.Style = (Xamarin.Forms.Style)this.FindResource("style_frame");
+                frame.Style = (Style)FindResource("style_frame");
                 // Zero padding lets the header colour reach the frame's edges.
-                frame.Padding = new Thickness(0.0);
-                RowDefinition rowDefinition = new RowDefinition();
+                frame.Padding = new Thickness(0);
                 // Both rows size to content, so a long body grows the card instead of being
                 // clipped.
-                rowDefinition.Height = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("auto");
-                grid.RowDefinitions.Add(rowDefinition);
-                RowDefinition rowDefinition2 = new RowDefinition();
-                rowDefinition2.Height = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("auto");
-                grid.RowDefinitions.Add(rowDefinition2);
-                headerGrid.BackgroundColor = (Color)this.FindResource("BackGroundHeaderList");
-                titleLabel.Style = (Xamarin.Forms.Style)this.FindResource("style_lbl_titr");
-                Binding binding = new Binding();
-                binding.Path = "Titr_description";
-                titleLabel.SetBinding(Label.TextProperty, binding);
+                grid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+                grid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+                headerGrid.BackgroundColor = (Color)FindResource("BackGroundHeaderList");
+                titleLabel.Style = (Style)FindResource("style_lbl_titr");
+                titleLabel.SetBinding(Label.TextProperty, "Titr_description");
                 headerGrid.Children.Add(titleLabel);
                 grid.Children.Add(headerGrid);
-                bodyLabel.Style = (Xamarin.Forms.Style)this.FindResource("style_lbl_field_list");
+                bodyLabel.Style = (Style)FindResource("style_lbl_field_list");
                 // Without Row 1 the body would sit in row 0 on top of the header.
-                bodyLabel.SetValue(Grid.RowProperty, 1);
-                Binding binding2 = new Binding();
-                binding2.Path = "Body_description";
-                bodyLabel.SetBinding(Label.TextProperty, binding2);
-                bodyLabel.Margin = new Thickness(5.0, 0.0);
+                Grid.SetRow(bodyLabel, 1);
+                bodyLabel.SetBinding(Label.TextProperty, "Body_description");
+                bodyLabel.Margin = new Thickness(5, 0);
                 bodyLabel.HorizontalTextAlignment = TextAlignment.Start;
                 grid.Children.Add(bodyLabel);
                 frame.Content = grid;
@@ -61,20 +53,17 @@ namespace DrariVia.Pages.Product
             {
                 // Lookup order is parentValues first, then application resources; the first parent
                 // whose Resources holds the key wins, so a local style overrides an app-wide one.
-                if (this.parentValues != null)
+                if (parentValues != null)
                 {
-                    foreach (object parent in this.parentValues)
+                    foreach (object parent in parentValues)
                     {
-                        VisualElement element = parent as VisualElement;
-                        object found;
-                        if (element != null && element.Resources != null && element.Resources.TryGetValue(key, out found))
+                        if (parent is VisualElement element && element.Resources != null && element.Resources.TryGetValue(key, out object found))
                         {
                             return found;
                         }
                     }
                 }
-                object value;
-                if (Application.Current != null && Application.Current.Resources != null && Application.Current.Resources.TryGetValue(key, out value))
+                if (Application.Current != null && Application.Current.Resources != null && Application.Current.Resources.TryGetValue(key, out object value))
                 {
                     return value;
                 }

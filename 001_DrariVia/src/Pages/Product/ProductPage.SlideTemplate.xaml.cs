@@ -11,24 +11,23 @@ namespace DrariVia.Pages.Product
             // Image and StackLayout rather than sharing one instance.
             return new DataTemplate(() =>
             {
-                var img_btn_slide = new Image
+                var img_slide = new Image
                 {
                     HeightRequest = 150, BackgroundColor = Color.Transparent
                 };
                 // The path is resolved against each item's binding context, so items need an
                 // Address_pic property.
-                img_btn_slide.SetBinding(Image.SourceProperty, new Binding("Address_pic"));
+                img_slide.SetBinding(Image.SourceProperty, new Binding("Address_pic"));
 
-                var root = new StackLayout
+                return new StackLayout
                 {
                     VerticalOptions = LayoutOptions.FillAndExpand,
                     HorizontalOptions = LayoutOptions.FillAndExpand,
                     Children =
                     {
-                        img_btn_slide
+                        img_slide
                     }
                 };
-                return root;
             });
         }
     }

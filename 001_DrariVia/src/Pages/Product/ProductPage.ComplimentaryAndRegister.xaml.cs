@@ -44,7 +44,7 @@ namespace DrariVia.Pages.Product
             var row_complimentary = _product.List_product_complimentary[index_complimentary];
             // In every lower tier the reward is given once, because a higher tier can still be
             // reached.
-            var count_reapet = (double)1; //تعداد دفعاتی که قابل دوباره اجرت شدن است
+            double count_reapet = 1; //تعداد دفعاتی که قابل دوباره اجرت شدن است
             // If no tier has a Max_count above the sales amount, the current tier is the last one,
             // so the reward repeats once per full Min_count. For example, 25 units with Min_count
             // 10 gives Floor(2.5) = 2 repeats. A percentage (type 2) is given once.

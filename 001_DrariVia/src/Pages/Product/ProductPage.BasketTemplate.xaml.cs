@@ -7,10 +7,6 @@ namespace DrariVia.Pages.Product
 {
     public partial class ProductPage : TabbedPage
     {
-    }
-
-    public partial class ProductPage : TabbedPage
-    {
         /// <summary>
         /// Each read of this property builds a new DataTemplate, so each caller gets its own
         /// factory. Every row gets fresh controls wired to this page's click handlers.
