@@ -107,9 +107,8 @@ namespace DrariVia.Pages
                     var pop = new PageAlertNoConnection();
                     pop.Disappearing += PageAlertNoConnection_Disappearing;
                     // Received is set only when this call returns true, which is what enables the
-                    // reload at line 33.
-                    var obj = await DrariVia.Function.Popup.Message_try_catchAsync(Ex);
-                    if (obj)
+                    // reload in PageAlertNoConnection_Disappearing.
+                    if (await DrariVia.Function.Popup.Message_try_catchAsync(Ex))
                     {
                         _type_connect = TypeConnect.Received;
                     }

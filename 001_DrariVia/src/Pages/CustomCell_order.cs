@@ -19,7 +19,7 @@ namespace DrariVia.Pages
             // There are five Auto rows, one per section, filled by index below (header 0, prices
             // 1, quantity and total 2, children 3, gift banner 4). Adding a section needs both a
             // new row and a new index.
-            var st = new Grid
+            var grid_row = new Grid
             {
                
                 RowDefinitions =
@@ -35,7 +35,7 @@ namespace DrariVia.Pages
             // The star column gives the product name all the width left after the two fixed
             // 40-unit button columns. The column indices 0, 1 and 2 are used when the children are
             // added.
-            var g = new Grid
+            var grid_header = new Grid
             {
                 HeightRequest = 40,
                 HorizontalOptions = LayoutOptions.FillAndExpand,
@@ -83,9 +83,9 @@ namespace DrariVia.Pages
             btn_remove.SetBinding(ImageButton.IsVisibleProperty, "Not_is_complimentary");
             btn_remove.Clicked += ImageButton_delete_Clicked;
 
-            g.Children.Add(lbl_name_product, 0, 0);
-            g.Children.Add(btn_update, 1, 0);
-            g.Children.Add(btn_remove, 2, 0);
+            grid_header.Children.Add(lbl_name_product, 0, 0);
+            grid_header.Children.Add(btn_update, 1, 0);
+            grid_header.Children.Add(btn_remove, 2, 0);
 
             var layout_top = new StackLayout
             {
@@ -137,7 +137,7 @@ namespace DrariVia.Pages
             listview.SetBinding(ListView.ItemsSourceProperty, "List_sales_factor_detail_child");
             listview.ItemTemplate = new DataTemplate(typeof(CustomCell_child));
 
-            var is_child = new Label
+            var lbl_complimentary = new Label
             {
                 Text = "اشانتیون است",
                 HorizontalOptions = LayoutOptions.FillAndExpand,
@@ -146,14 +146,14 @@ namespace DrariVia.Pages
                 BackgroundColor = (Color)Application.Current.Resources["GreenColor"],
                 FontSize = 16
             };
-            is_child.SetBinding(Label.IsVisibleProperty, "Is_complimentary");
+            lbl_complimentary.SetBinding(Label.IsVisibleProperty, "Is_complimentary");
 
-            st.Children.Add(g, 0, 0);
-            st.Children.Add(layout_top, 0, 1);
-            st.Children.Add(layout_bottom, 0, 2);
-            st.Children.Add(listview, 0, 3);
-            st.Children.Add(is_child, 0, 4);
-            frame.Content = st;
+            grid_row.Children.Add(grid_header, 0, 0);
+            grid_row.Children.Add(layout_top, 0, 1);
+            grid_row.Children.Add(layout_bottom, 0, 2);
+            grid_row.Children.Add(listview, 0, 3);
+            grid_row.Children.Add(lbl_complimentary, 0, 4);
+            frame.Content = grid_row;
             View = frame;
 
         }

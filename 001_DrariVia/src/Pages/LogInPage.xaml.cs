@@ -253,7 +253,7 @@ namespace DrariVia.Pages
 
                 JObject Send_var_server = new JObject
                 {
-                    { "type_input", 1},
+                    { "type_input", (int)TypeSms.ChangePass},
                     { "Mobile", mobile_number},
                 };
 

@@ -65,7 +65,7 @@ namespace DrariVia.Pages
             // Not awaited, so the constructor returns before the home page request finishes. The
             // three tab views are added to Switcher one by one as FillAsync proceeds.
             FillAsync();
-            this.Appearing += MainPageTab_Appearing;
+            Appearing += MainPageTab_Appearing;
         }
         /// <summary>
         /// Refreshes the badge from the shared information on every appearance. The basket is
@@ -105,7 +105,7 @@ namespace DrariVia.Pages
                         Title = "گروه محصولات";
                         await FillListGroupAsync();
                         break;
-                };
+                }
                 _is_TabHostView_SelectedTabIndexChanged = true;
             }
         }
@@ -267,8 +267,8 @@ namespace DrariVia.Pages
             LazyView<Grid> list_order = new LazyView<Grid>() { Content = CreateListOrder() };
             Switcher.Children.Add(list_order);
 
-            LazyView<Grid> HomePage = new LazyView<Grid>() { Content = await FillHomePageAsync() };
-            Switcher.Children.Add(HomePage);
+            LazyView<Grid> home_page = new LazyView<Grid>() { Content = await FillHomePageAsync() };
+            Switcher.Children.Add(home_page);
 
             LazyView<ListView> list_group = new LazyView<ListView>() { Content = CreateListGroup() };
             Switcher.Children.Add(list_group);
@@ -443,8 +443,7 @@ namespace DrariVia.Pages
 
             // Binds to anonymous objects that carry only the key pair and the picture, and the
             // click handler looks the full record up again from the cache.
-            var ItemsSource = list_page_Home_Object_slide.Select(p => new { Pkey_pk_header = p.Pkey_pk_header, Address_pic = p.Address_pic }).ToList();
-            carouselView_slide.ItemsSource = ItemsSource;
+            carouselView_slide.ItemsSource = list_page_Home_Object_slide.Select(p => new { Pkey_pk_header = p.Pkey_pk_header, Address_pic = p.Address_pic }).ToList();
             int count_slide = list_page_Home_Object_slide.Count();
             if (count_slide > 1)
             {
@@ -471,10 +470,10 @@ namespace DrariVia.Pages
         private void ImageButton_slide_Clicked(object sender, EventArgs e)
         {
             string command_parameter = Convert.ToString(((ImageButton)sender).CommandParameter);
-            string[] rows = command_parameter.Split(',');
+            string[] pk_input = command_parameter.Split(',');
 
-            int pkey = Convert.ToInt32(rows[0]);
-            int pk_header = Convert.ToInt32(rows[1]);
+            int pkey = Convert.ToInt32(pk_input[0]);
+            int pk_header = Convert.ToInt32(pk_input[1]);
 
             // Both FirstOrDefault calls can give null for an unknown key, and the following
             // dereference would then throw.
@@ -798,7 +797,7 @@ namespace DrariVia.Pages
                 Style = (Style)Xamarin.Forms.Application.Current.Resources["style_Grid_info_sefaresh"]
             };
             //جمع سفارش‌ها
-            StackLayout stackLayout_benefit = new StackLayout()
+            StackLayout stackLayout_sum = new StackLayout()
             {
                 Orientation = StackOrientation.Horizontal,
                 Padding = new Thickness(5, 0),
@@ -809,9 +808,9 @@ namespace DrariVia.Pages
                 Style = (Style)Xamarin.Forms.Application.Current.Resources["style_lbl_number_trolly"],
                 Text = "مبلغ کل: "
             };
-            stackLayout_benefit.Children.Add(lbl_sum);
-            stackLayout_benefit.Children.Add(_lbl_sum_order);
-            grid_info_sefaresh.Children.Add(stackLayout_benefit, 0, 0);
+            stackLayout_sum.Children.Add(lbl_sum);
+            stackLayout_sum.Children.Add(_lbl_sum_order);
+            grid_info_sefaresh.Children.Add(stackLayout_sum, 0, 0);
 
            
             //لیست خرید مشتری
@@ -877,7 +876,7 @@ namespace DrariVia.Pages
                                     Name_product_basket_child = obj_child.Value<string>("name_product_basket_child"),
                                     Name_product_child = obj_child.Value<string>("name_product_child"),
                                     Sales_amount_child = obj_child.Value<double>("sales_amount_child"),
-                                }); ;
+                                });
                             }
 
                         }
@@ -920,8 +919,8 @@ namespace DrariVia.Pages
         /// </summary>
         public void UpdateRowOrder(int pk_update)
         {  
-            SalesFactorDetail row_delete = _list_sales_factor_detail.Where(p => p.Pkey == pk_update).SingleOrDefault();
-            Navigation.PushAsync(new ProductPage(row_delete.Pk_product));
+            SalesFactorDetail row_update = _list_sales_factor_detail.Where(p => p.Pkey == pk_update).SingleOrDefault();
+            Navigation.PushAsync(new ProductPage(row_update.Pk_product));
         }
 
         /// <summary>

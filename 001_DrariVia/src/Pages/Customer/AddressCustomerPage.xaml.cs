@@ -46,16 +46,16 @@ namespace DrariVia.Pages.Customer
             {
                 List<StateCity> list_state = _list_city_state.Where(p => p.Is_state == true).ToList();
 
-                var data_state = await MaterialDialog.Instance.SelectActionAsync(
+                var index_state = await MaterialDialog.Instance.SelectActionAsync(
                     "استان خود را انتخاب کنید",
                     list_state.Select(p => p.Name_city_state).ToList());
 
                 // -1 means the dialog closed without a choice, so the previous state and city stay
                 // as they were.
-                if (data_state != -1)
+                if (index_state != -1)
                 {
-                    _pk_state = list_state[data_state].Pkey;
-                    lbl_name_state.Text = list_state[data_state].Name_city_state;
+                    _pk_state = list_state[index_state].Pkey;
+                    lbl_name_state.Text = list_state[index_state].Name_city_state;
 
                     lbl_name_city.Text = "شهر";
                     lbl_error_state.Text = "";
@@ -78,16 +78,16 @@ namespace DrariVia.Pages.Customer
                 }
 
                 // Cities are the rows whose Pk_state matches the chosen state's Pkey.
-                List<StateCity> _list_city = _list_city_state.Where(p => p.Pk_state == _pk_state).ToList();
+                List<StateCity> list_city = _list_city_state.Where(p => p.Pk_state == _pk_state).ToList();
 
-                var data_city = await MaterialDialog.Instance.SelectActionAsync(
+                var index_city = await MaterialDialog.Instance.SelectActionAsync(
                     "شهر خود را انتخاب کنید",
-                    _list_city.Select(p => p.Name_city_state).ToList());
+                    list_city.Select(p => p.Name_city_state).ToList());
 
-                if (data_city != -1)
+                if (index_city != -1)
                 {
-                    _pk_city = _list_city[data_city].Pkey;
-                    lbl_name_city.Text = _list_city[data_city].Name_city_state;
+                    _pk_city = list_city[index_city].Pkey;
+                    lbl_name_city.Text = list_city[index_city].Name_city_state;
                     lbl_error_city.Text = "";
                 }
             }));
@@ -164,9 +164,8 @@ namespace DrariVia.Pages.Customer
 
                     JObject att = new JObject();
                     att.Add("Pkey", pkey);
-                    JObject json = att;
 
-                    StringContent content = new StringContent(JsonConvert.SerializeObject(json), Encoding.UTF8, "application/json");
+                    StringContent content = new StringContent(JsonConvert.SerializeObject(att), Encoding.UTF8, "application/json");
 
                     HttpResponseMessage response = await StaticVariable.client.PostAsync(uri, content);
                     HttpContent responseContent = response.Content;
@@ -233,8 +232,8 @@ namespace DrariVia.Pages.Customer
                     else
                     {
                         await loadingDialog.DismissAsync();
-                        JObject obj_1 = JObject.Parse(responseString);
-                        await PopupNavigation.Instance.PushAsync(new PageAlert(obj_1.Value<string>("Message"), TypeAlert.Warning), true);
+                        JObject json_error = JObject.Parse(responseString);
+                        await PopupNavigation.Instance.PushAsync(new PageAlert(json_error.Value<string>("Message"), TypeAlert.Warning), true);
                     }
 
                     content.Dispose();
@@ -245,13 +244,12 @@ namespace DrariVia.Pages.Customer
                 {
                     await loadingDialog.DismissAsync();
 
-                    var disappearingCommand = new PageAlertNoConnection();
-                    disappearingCommand.Disappearing += PageAlertNoConnection_Disappearing;
+                    var pageAlertNoConnection = new PageAlertNoConnection();
+                    pageAlertNoConnection.Disappearing += PageAlertNoConnection_Disappearing;
 
-                    bool try_catch = await Function.Popup.Message_try_catchAsync(ex);
                     // Received is recorded only when the message helper returns true, so only then
                     // does closing the alert reload the page.
-                    if (try_catch == true)
+                    if (await Function.Popup.Message_try_catchAsync(ex))
                         _type_connect = TypeConnect.Received;
                 }
             }
@@ -330,9 +328,8 @@ namespace DrariVia.Pages.Customer
                     att.Add("pk_city_state", _pk_city);
                     att.Add("postal_code", txt_postal_code.Text);
                     att.Add("address", txt_address.Text);
-                    JObject json = att;
 
-                    StringContent content = new StringContent(JsonConvert.SerializeObject(json), Encoding.UTF8, "application/json");
+                    StringContent content = new StringContent(JsonConvert.SerializeObject(att), Encoding.UTF8, "application/json");
 
                     HttpResponseMessage response = await StaticVariable.client.PostAsync(uri, content);
                     HttpContent responseContent = response.Content;
@@ -349,8 +346,8 @@ namespace DrariVia.Pages.Customer
                     }
                     else
                     {
-                        JObject obj_1 = JObject.Parse(responseString);
-                        await PopupNavigation.Instance.PushAsync(new PageAlert(obj_1.Value<string>("Message"), TypeAlert.Warning), true);
+                        JObject json_error = JObject.Parse(responseString);
+                        await PopupNavigation.Instance.PushAsync(new PageAlert(json_error.Value<string>("Message"), TypeAlert.Warning), true);
                     }
 
                     content.Dispose();
@@ -361,8 +358,8 @@ namespace DrariVia.Pages.Customer
                 {
                     await loadingDialog.DismissAsync();
 
-                    var disappearingCommand = new PageAlertNoConnection();
-                    disappearingCommand.Disappearing += PageAlertNoConnection_Disappearing;
+                    var pageAlertNoConnection = new PageAlertNoConnection();
+                    pageAlertNoConnection.Disappearing += PageAlertNoConnection_Disappearing;
 
                     // Send is recorded only when the server could not be reached, so closing the
                     // alert repeats the save.

@@ -350,7 +350,7 @@ namespace DrariVia.Pages.Customer
                         {"is_married",radioBtn_married.IsSelected},
                         {"wedding_day",weddingDay},
                         {"is_man",radioBtn_man.IsSelected},
-                        {"type_input",0}
+                        {"type_input",(int)Enum.TypeSms.Register}
                     };
                         var content = new StringContent(JsonConvert.SerializeObject(json), System.Text.Encoding.UTF8, "application/json");
                         using (var response = await StaticVariable.client.PostAsync(uri, content))

@@ -111,7 +111,7 @@ namespace DrariVia.Pages.Customer
                         {
                             case TypeSms.Register:
 
-                                Uri requestUri = new Uri(string.Format(StaticVariable.AddressApi + "" + "CustomerRegister"));
+                                Uri requestUri = new Uri(string.Format(StaticVariable.AddressApi + "CustomerRegister"));
 
                                 JObject json = new JObject
                                 {
@@ -164,7 +164,7 @@ namespace DrariVia.Pages.Customer
                                 break;
                             case TypeSms.ChangePass:
 
-                                Uri requestUri2 = new Uri(string.Format(StaticVariable.AddressApi + "" + "ChangePasswordConfirmation"));
+                                Uri requestUri2 = new Uri(string.Format(StaticVariable.AddressApi + "ChangePasswordConfirmation"));
 
                                 JObject json2 = new JObject
                                 {

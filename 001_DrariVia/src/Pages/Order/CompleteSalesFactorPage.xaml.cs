@@ -201,7 +201,7 @@ public partial class CompleteSalesFactorPage : ContentPage
                 // collection.
                 Uri address = new Uri(string.Format(StaticVariable.AddressApi + "Schedule"));
 
-                var json = new JObject { { "Pkey", Convert.ToInt32(StaticVariable.pk_collection) }, };
+                var json = new JObject { { "Pkey", StaticVariable.pk_collection }, };
                 var content = new StringContent(Newtonsoft.Json.JsonConvert.SerializeObject(json), System.Text.Encoding.UTF8, "application/json");
                 var response = await StaticVariable.client.PostAsync(address, content);
                 var responseContent = response.Content;
@@ -279,10 +279,9 @@ public partial class CompleteSalesFactorPage : ContentPage
                 PageAlertNoConnection pageAlertNoConnection = new PageAlertNoConnection();
                 pageAlertNoConnection.Disappearing += PageAlertNoConnection_Disappearing;
                 // نمایش پیام عدم اتصال به اینترنت
-                var is_try = await Function.Popup.Message_try_catchAsync(ex);
                 // The retry type is set only if the user asked to retry; otherwise the alert's
                 // Disappearing finds the earlier value.
-                if (is_try == true)
+                if (await Function.Popup.Message_try_catchAsync(ex))
                 {
                     _type_connet = TypeConnect.Received;
                 }
@@ -392,8 +391,7 @@ public partial class CompleteSalesFactorPage : ContentPage
             PageAlertNoConnection pageAlertNoConnection = new PageAlertNoConnection();
             pageAlertNoConnection.Disappearing += PageAlertNoConnection_Disappearing;
             // نمایش پیام عدم اتصال به اینترنت
-            var is_try = await Function.Popup.Message_try_catchAsync(ex);
-            if (is_try == true)
+            if (await Function.Popup.Message_try_catchAsync(ex))
             {
                 _type_connet = TypeConnect.Send;
             }
@@ -423,8 +421,7 @@ public partial class CompleteSalesFactorPage : ContentPage
                 if (response.StatusCode == HttpStatusCode.OK)
                 {
                     await loadingDialog.DismissAsync();
-                    var is_payment = Convert.ToBoolean(responseString);
-                    if (is_payment == true)
+                    if (Convert.ToBoolean(responseString))
                     {
                         // رفتن به صفحه اصلی
                         GotoMainPageAsync();
@@ -450,8 +447,7 @@ public partial class CompleteSalesFactorPage : ContentPage
                 PageAlertNoConnection pageAlertNoConnection = new PageAlertNoConnection();
                 pageAlertNoConnection.Disappearing += PageAlertNoConnection_Disappearing;
                 // نمایش پیام عدم اتصال به اینترنت
-                var is_try = await Function.Popup.Message_try_catchAsync(ex);
-                if (is_try == true)
+                if (await Function.Popup.Message_try_catchAsync(ex))
                 {
                     _type_connet = TypeConnect.Received2;
                 }

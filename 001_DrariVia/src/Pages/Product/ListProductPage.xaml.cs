@@ -35,14 +35,14 @@ namespace DrariVia.Pages.Product
             Title = Title_input;
             _pk_group = Pk_group;
             _pk_set = Pk_set;
-            Appearing += ListKalaPage_Appearing;
+            Appearing += ListProductPage_Appearing;
         }
 
         /// <summary>
         /// Runs on every appearance, including coming back from a product or the order list. The
         /// list reloads and the cart labels refresh from the shared Information each time.
         /// </summary>
-        private void ListKalaPage_Appearing(object sender, EventArgs e)
+        private void ListProductPage_Appearing(object sender, EventArgs e)
         {
             FillAsync();
             lbl_count_order_product.Text = StaticVariable.Information.Count_sales_factor.ToString();
@@ -112,9 +112,8 @@ namespace DrariVia.Pages.Product
                     // sends "".
                     _att.Add("name_product", (txt_name_search.Text ?? "").Trim());
                     _att.Add("pk_group", _pk_group);
-                    var _json = _att;
 
-                    using (var _content = new StringContent(JsonConvert.SerializeObject(_json), Encoding.UTF8, "application/json"))
+                    using (var _content = new StringContent(JsonConvert.SerializeObject(_att), Encoding.UTF8, "application/json"))
                     {
                         var _response = await StaticVariable.client.PostAsync(_uri, _content);
                         var _responseContent = _response.Content;
@@ -138,7 +137,7 @@ namespace DrariVia.Pages.Product
                                     Sales_price2 = obj.Value<double>("sales_price2"),
                                     Has_inventory = obj.Value<bool?>("has_inventory") == true
                                 });
-                            };
+                            }
                             listView_product.ItemsSource = _list_product.ToList();
                             await loadingDialog.DismissAsync();
                         }

@@ -87,8 +87,7 @@ namespace DrariVia.Pages.SalesFactor
                     // number.
                     att.Add("Pkey", _pk_sales_factor);
 
-                    var json = att;
-                    var content = new StringContent(JsonConvert.SerializeObject(json), Encoding.UTF8, "application/json");
+                    var content = new StringContent(JsonConvert.SerializeObject(att), Encoding.UTF8, "application/json");
 
                     var response = await StaticVariable.client.PostAsync(uri, content);
                     HttpContent responseContent = response.Content;
@@ -169,8 +168,8 @@ namespace DrariVia.Pages.SalesFactor
                 {
                     await loadingDialog.DismissAsync();
 
-                    PageAlertNoConnection _PageAlertNoConnection = new PageAlertNoConnection();
-                    _PageAlertNoConnection.Disappearing += PageAlertNoConnection_Disappearing;
+                    PageAlertNoConnection pageAlertNoConnection = new PageAlertNoConnection();
+                    pageAlertNoConnection.Disappearing += PageAlertNoConnection_Disappearing;
 
                     // _type_connect becomes Received only when the message helper returns true,
                     // which lets the alert's Disappearing handler retry the fetch once.

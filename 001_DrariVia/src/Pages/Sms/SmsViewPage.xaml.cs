@@ -59,9 +59,9 @@ namespace DrariVia.Pages.Sms {
 				response.Dispose();
 				responseContent.Dispose();
 			}
-			catch (Exception ex2) {
+			catch (Exception ex) {
 				PageAlertNoConnection page_alert = new PageAlertNoConnection();
-				await Function.Popup.Message_try_catchAsync(ex2);
+				await Function.Popup.Message_try_catchAsync(ex);
 			}
 		}
 	}
