@@ -107,7 +107,7 @@ namespace DrariVia.Tests
             Choose("16 تا 20");
             Until(() => page.FindByName<Label>("lbl_time_order").Text == "16 تا 20", "the time");
             Click(Find<Button>(page, "btn_register"));
-            // Browser.OpenAsync has no platform under the host stand-in (issue 4): the page shows its error as a warning.
+            // Browser.OpenAsync has no platform under the host stand-in: the page shows its error as a warning.
             Answer(false);
             Order order;
             lock (Store)
